@@ -228,7 +228,7 @@ namespace SDGGame
 
 		private void testForTargetHit(Sdgt.SdgMouseEventArgs e) {
 			for (int i = 0; i < 5; i ++)
-				if (isMouseOver((int) e.X, (int) e.Y, targets[i])) {
+				if (isMouseOver(e.X, e.Y, targets[i])) {
 					// e.ID is used directly as the hitCounter column, so only mouse IDs 0 and 1
 					// are valid here.
 					int id = e.ID;
