@@ -246,23 +246,23 @@ namespace SDGGame
 		}
 
 		private void testForGameStart() {
-			bool left1=false, left2=false;
+			bool onStart1=false, onStart2=false;
 			// While the game-over text is up, start bars are frozen, so no new round can begin
 			// until both players click.
 			if (!gameOverTest) {
 				if (isMouseOver(sdgManager1.Mice[0].Location.X, sdgManager1.Mice[0].Location.Y, startLeft)) {
 					startLeft.Brush = new SolidBrush(colors[2]);
-					left1 = true;
+					onStart1 = true;
 				} else startLeft.Brush = new SolidBrush(colors[0]);
 				if (isMouseOver(sdgManager1.Mice[1].Location.X, sdgManager1.Mice[1].Location.Y, startRight)) {
 					startRight.Brush = new SolidBrush(colors[2]);
-					left2 = true;
+					onStart2 = true;
 				} else startRight.Brush = new SolidBrush(colors[1]);
 
 				// A round starts only while both players are on their own bars at the same time;
 				// Silver background marks the round as running.
-				if (left1) {
-					if (left2) {
+				if (onStart1) {
+					if (onStart2) {
 						gamestarted = true;
 						canvas.BackColor = Color.Silver;
 					}
